@@ -1,0 +1,9 @@
+namespace TorroVia.Core.Enums
+{
+    public enum BrowserType
+    {
+        GoogleChrome,
+        MozillaFirefox,
+        MicrosoftEdge
+    }
+}

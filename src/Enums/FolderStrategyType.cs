@@ -1,0 +1,8 @@
+namespace TorroVia.Core.Enums
+{
+    public enum FolderStrategyType
+    {
+        DeleteFolderContentOnly,
+        DeleteFolderAndContent
+    }
+}

@@ -1,0 +1,9 @@
+namespace TorroVia.Core.Enums
+{
+    public enum Result
+    {
+        Successful,
+        BrowserActive,
+        Failed
+    }
+}

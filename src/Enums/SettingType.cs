@@ -1,0 +1,30 @@
+namespace TorroVia.Core.Enums
+{
+    public enum SettingType
+    {
+        DoNotTrack,
+        AntiPhishing,
+        SendCrashReport,
+        SpellingCheck,
+        SavePasswords,
+        SubmitWrongUrls,
+        AutoFillAddresses,
+        AutoFillPaymentInfo,
+        SendBrowsingDataToGoogle,
+        SendUrl,
+        DomCookies,
+        ReferrerHeader,
+        SendTelemetryData,
+        AutoFillLogins,
+        TrackingProtection,
+        BlockDangerousDownloads,
+        WarnAboutSoftware,
+        Cookies,
+        TrackingContent,
+        Cryptominers,
+        Fingerprinters,
+        SmartScreen,
+        TrackingPrevention,
+        PaymentInfoCheck
+    }
+}

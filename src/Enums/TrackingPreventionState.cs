@@ -1,0 +1,10 @@
+namespace TorroVia.Core.Enums
+{
+    public enum TrackingPreventionState
+    {
+        Disabled,
+        Basic,
+        Balanced,
+        Strict
+    }
+}

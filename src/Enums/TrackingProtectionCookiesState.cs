@@ -1,0 +1,11 @@
+namespace TorroVia.Core.Enums
+{
+    public enum TrackingProtectionCookiesState
+    {
+        Disabled,
+        CrossSiteAndSocialMediaTrackers,
+        FromUnvisitedWebsites,
+        ThirdParty,
+        All
+    }
+}

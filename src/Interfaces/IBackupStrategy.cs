@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using TorroVia.Core.Enums;
+using TorroVia.Core.Models.Backup;
+
+namespace TorroVia.Core.Interfaces {
+    public interface IBackupStrategy {
+        BackupDataType GetBackupDataType();
+
+        List<BackupData> GetBackupData(IProfile profile);
+
+        RestoreResult RestoreFromBackup(BackupData backupData, IProfile profile,
+            BrowserType browserType);
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using TorroVia.Core.Enums;
+
+namespace TorroVia.Core.Models.Backup
+{
+  public class BackupData
+  {
+    public byte[] Content { get; }
+    internal BackupDataType BackupDataType => BackupDataInfo.BackupDataType;
+    internal string ProfileId => BackupDataInfo.ProfileId;
+    internal string BackupLocation => BackupDataInfo.BackupLocation;
+    public BackupLocationType BackupLocationType => BackupDataInfo.BackupLocationType;
+    internal DateTime LastWriteTime => BackupDataInfo.LastWriteTime;
+    internal BackupDataInfo BackupDataInfo { get; }
+
+    internal BackupData(byte[] content, BackupDataInfo backupDataInfo)
+    {
+      BackupDataInfo = backupDataInfo;
+      Content = content;
+    }
+  }
+}
