@@ -25,6 +25,8 @@ namespace TorroVia.Core.Enums
         Fingerprinters,
         SmartScreen,
         TrackingPrevention,
-        PaymentInfoCheck
+        PaymentInfoCheck,
+        BlockPopups,
+        SaveHistory
     }
 }

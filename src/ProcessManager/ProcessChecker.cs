@@ -16,12 +16,12 @@ namespace TorroVia.Core.ProcessManager
     public static class ProcessChecker
     {
         public const int WM_SYSCOMMAND = 0x0112;
-        private const int WM_CLOSE = 0x0010;
+        internal const int WM_CLOSE = 0x0010;
         private const int WM_QUIT = 0x0012;
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
         private static extern IntPtr FindWindow(string className, string windowName);
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
-        private static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+        internal static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
 
         /// <summary>
         /// Uses String.Equals, which is ordinal and case-sensitive; ProcessName carries no ".exe"
