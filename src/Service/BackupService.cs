@@ -81,7 +81,7 @@ namespace TorroVia.Core.Service
         /// Creates a new backup file.
         /// </summary>
         /// <param name="browsers">List of browsers that should be a part of the backup</param>
-        /// <param name="password">Password for backup encryption, if null backup is not encrypted</param>
+        /// <param name="password">Password for backup encryption, if null or whitespace backup is not encrypted</param>
         /// <param name="isAutomatic">True if backup was made automatic, false if it is a manual backup</param>
         /// <returns>Success of backup creation</returns>
         public bool CreateBackup(List<IBrowser> browsers, string password, bool isAutomatic)
@@ -125,7 +125,7 @@ namespace TorroVia.Core.Service
 
                 try
                 {
-                    _backupEndpoint.AddBackup(backupData, source, password);
+                    _backupEndpoint.AddBackup(backupData, source, backupData.HasPassword ? password : null);
                 }
                 catch (Exception exception)
                 {
@@ -145,17 +145,16 @@ namespace TorroVia.Core.Service
         }
 
         /// <summary>
-        /// Removes at most one backup per call, the automatic one with the oldest TimeStamp. With a
-        /// maximum of 5, six automatic backups drop to five, but eight would only drop to seven.
+        /// Removes the automatic backups beyond the maximum, oldest TimeStamp first. With a maximum
+        /// of 5, eight automatic backups drop to five.
         /// </summary>
         private bool DeleteIfNecessary()
         {
             try
             {
                 IEnumerable<BackupMetaData> automaticBackups = _backupEndpoint.GetBackups().Where(back => back.IsAutomatic);
-                if (automaticBackups.Count() > _maxBackups)
+                foreach (BackupMetaData oldestBackup in automaticBackups.OrderByDescending(b => b.TimeStamp).Skip(_maxBackups).ToList())
                 {
-                    BackupMetaData oldestBackup = automaticBackups.OrderBy(b => b.TimeStamp).First();
                     _backupEndpoint.DeleteBackup(oldestBackup);
                 }
                 return true;

@@ -39,7 +39,7 @@ namespace TorroVia.Core.Models.Backup
           string[] files = Directory.GetFiles(fullFolderPath, "*", SearchOption.AllDirectories);
           foreach (string file in files)
           {
-            fileNames.Add(Path.Combine(folderName, new FileInfo(file).Name));
+            fileNames.Add(Path.Combine(folderName, file.Substring(fullFolderPath.Length).TrimStart(Path.DirectorySeparatorChar)));
           }
           returnValue.AddRange(GetBackupDataFromFiles(profile, fileNames.ToArray()));
         }

@@ -44,7 +44,7 @@ namespace TorroVia.Core.Models.Backup
       }
       try
       {
-        FileInfo fileToRestoreTo = new FileInfo(backupData.BackupLocation.Replace(profile.Name, profile.FullPath));
+        FileInfo fileToRestoreTo = new FileInfo(profile.FullPath + backupData.BackupLocation.Substring(profile.Name.Length));
         if (!IsInsideFolder(profile.FullPath, fileToRestoreTo.FullName))
         {
           _log?.Error($"Restore location of {backupData.BackupDataType} for profile {backupData.ProfileId} for browser {browserType} is outside of the profile folder: {fileToRestoreTo.FullName}");
