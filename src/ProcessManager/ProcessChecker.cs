@@ -161,10 +161,9 @@ namespace TorroVia.Core.ProcessManager
                     try
                     {
                         process.CloseMainWindow();
-                        System.Threading.Thread.Sleep(500);
-                        process.Close();
-                        System.Threading.Thread.Sleep(500);
-                        process.Kill();
+                        System.Threading.Thread.Sleep(1000);
+                        if (!process.HasExited)
+                            process.Kill();
                     }
                     catch
                     {
