@@ -145,11 +145,16 @@ namespace TorroVia.Core.Tests
             using (var dir = new TempDir())
             {
                 var browser = new TestBrowser(dir.Path, "A");
-                var database = Cookies(Path.Combine(dir.Path, "A", "Cookies"), "a.com", "b.com");
+                var database = Cookies(Path.Combine(dir.Path, "A", "Cookies"), ".google.com", "mail.google.com", ".bbc.co.uk", "www.bbc.co.uk");
                 Assert.Null(CookieHelper.BuildWhereClauseFromExcludedDomains(new string[0], "host_key"));
 
-                Assert.True(new TableCleaningStrategy(browser, CleaningDataType.Cookies, new[] { new CleaningTable("Cookies", "cookies", () => " where host_key = 'a.com'") }, null).CleanUp());
-                Assert.Equal(new[] { "b.com" }, SqlHelper.EnumerateQueryResults<string>(database, "SELECT host_key FROM cookies", null));
+                var bbc = new TableCleaningStrategy(browser, CleaningDataType.Cookies, new[] { new CleaningTable("Cookies", "cookies", () => "WHERE host_key LIKE '%bbc%'") }, null);
+                bbc.Refresh();
+                Assert.False(bbc.IsCleaned);
+                Assert.True(bbc.CleanUp());
+                bbc.Refresh();
+                Assert.True(bbc.IsCleaned);
+                Assert.Equal(new[] { ".google.com", "mail.google.com" }, SqlHelper.EnumerateQueryResults<string>(database, "SELECT host_key FROM cookies", null));
                 Assert.True(new TableCleaningStrategy(browser, CleaningDataType.Cookies, new[] { new CleaningTable("Cookies", "cookies", () => CookieHelper.BuildWhereClauseFromExcludedDomains(null, "host_key")) }, null).CleanUp());
                 Assert.Empty(SqlHelper.EnumerateQueryResults<string>(database, "SELECT host_key FROM cookies", null));
             }

@@ -95,6 +95,10 @@ namespace TorroVia.Core.Models.Cleaning
         {
           returnValue = " WHERE " + returnValue;
         }
+        else
+        {
+          returnValue = " " + trimmedString;
+        }
       }
       return returnValue;
     }
