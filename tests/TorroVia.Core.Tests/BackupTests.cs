@@ -97,10 +97,11 @@ namespace TorroVia.Core.Tests
             {
                 var browser = Browser(dir);
                 Service(dir).CreateBackup(new List<IBrowser> { browser }, "secret", false);
-                foreach (var name in new[] { "A/Bookmarks", "B/Bookmarks", "A/Ext/sub/b.txt", "A/Preferences" })
+                foreach (var name in new[] { "A/Bookmarks", "B/Bookmarks", "A/Preferences" })
                 {
                     dir.File("profiles/" + name, "changed");
                 }
+                Directory.Delete(Path.Combine(dir.Path, "profiles/A/Ext"), true);
 
                 var service = Service(dir);
                 var backup = service.GetBackups().Single();

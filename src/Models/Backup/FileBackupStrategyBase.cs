@@ -50,6 +50,7 @@ namespace TorroVia.Core.Models.Backup
           _log?.Error($"Restore location of {backupData.BackupDataType} for profile {backupData.ProfileId} for browser {browserType} is outside of the profile folder: {fileToRestoreTo.FullName}");
           return RestoreResult.Failed;
         }
+        fileToRestoreTo.Directory.Create();
         File.WriteAllBytes(fileToRestoreTo.FullName, backupData.Content);
         File.SetLastWriteTime(fileToRestoreTo.FullName, backupData.LastWriteTime);
         return RestoreResult.Successful;
