@@ -101,6 +101,7 @@ namespace TorroVia.Core.Endpoint
                 Path.Combine(_backupStorageBasePath, $"{_backupArchiveFileNamePrefix}_{backup.TimeStamp.ToFileTimeUtc()}");
             using (var zip = new ZipFile(backupArchivePath))
             {
+                zip.Encryption = EncryptionAlgorithm.WinZipAes256;
                 zip.Password = password;
                 foreach (var backupFile in backupArchiveData)
                 {

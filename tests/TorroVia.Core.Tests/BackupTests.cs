@@ -67,6 +67,10 @@ namespace TorroVia.Core.Tests
                 Assert.Equal("1.2.2", backup.BrowserVersions[BrowserType.MicrosoftEdge]);
                 Assert.Equal(6, backup.BackupEntries.Count);
                 Assert.Equal(new[] { BackupDataType.Bookmark, BackupDataType.Setting }, backup.GetBackupDataTypes(BrowserType.GoogleChrome).ToArray());
+                using (var zip = Ionic.Zip.ZipFile.Read(backup.ArchivePath))
+                {
+                    Assert.All(zip.Entries, e => Assert.Equal(Ionic.Zip.EncryptionAlgorithm.WinZipAes256, e.Encryption));
+                }
             }
         }
 
