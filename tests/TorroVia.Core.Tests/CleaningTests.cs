@@ -23,6 +23,17 @@ namespace TorroVia.Core.Tests
         }
     }
 
+    public class FailingThenFileCleaning : MultiCleaningStrategy
+    {
+        public FailingThenFileCleaning(IBrowser browser) : base(browser, CleaningDataType.Cache, null) { }
+
+        protected override void InitCleaningStrategies(List<ICleaningStrategy> cleaningStrategies)
+        {
+            cleaningStrategies.Add(new FolderCleaningStrategy(_browser, CleaningDataType, new[] { new FolderStrategy("one", (FolderStrategyType)9) }, null));
+            cleaningStrategies.Add(new FileCleaningStrategy(_browser, CleaningDataType, new[] { "two" }, null));
+        }
+    }
+
     public class ExtensionProfile : TestProfile, IExtensionInfoProvider
     {
         public string[] Installed = new string[0];
@@ -116,6 +127,11 @@ namespace TorroVia.Core.Tests
                     Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(dir.Path, folder, "Cache")));
                     Assert.False(Directory.Exists(Path.Combine(dir.Path, folder, "GPUCache")));
                 }
+
+                // A strategy type that ClearFolder refuses stands in for a folder that can't be cleared.
+                var refused = new[] { new FolderStrategy("Cache", (FolderStrategyType)9) };
+                Assert.False(new FolderCleaningStrategy(browser, CleaningDataType.Cache, refused, null).CleanUp());
+                Assert.False(new BrowserFolderCleaningStrategy(browser, CleaningDataType.Cache, refused, Path.Combine(dir.Path, "browser"), null).CleanUp());
             }
         }
 
@@ -207,6 +223,11 @@ namespace TorroVia.Core.Tests
                 Assert.False(new TwoFileCleanings(browser, CleaningDataType.Password).GetRecommendation());
                 browser.GetRecommendationService().SetCleaningRecommendation(CleaningDataType.Cache, false);
                 Assert.False(multi.GetRecommendation());
+
+                dir.File("A/one/x", "1");
+                dir.File("A/two", "2");
+                Assert.False(new FailingThenFileCleaning(browser).CleanUp());
+                Assert.False(File.Exists(Path.Combine(dir.Path, "A", "two")));
             }
         }
 

@@ -26,7 +26,7 @@ namespace TorroVia.Core.Models.Cleaning
 
             foreach (var folderStrategy in _folderStrategies)
             {
-                ClearFolder(Path.Combine(_browserPath, folderStrategy.FolderName), folderStrategy.FolderStrategyType,
+                success &= ClearFolder(Path.Combine(_browserPath, folderStrategy.FolderName), folderStrategy.FolderStrategyType,
                     _log);
             }
 

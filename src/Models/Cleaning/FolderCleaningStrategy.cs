@@ -37,7 +37,7 @@ namespace TorroVia.Core.Models.Cleaning
       {
         foreach (FolderStrategy folderStrategy in _folderStrategies)
         {
-          ClearFolder(Path.Combine(profile.FullPath, folderStrategy.FolderName), folderStrategy.FolderStrategyType, _log);
+          returnValue &= ClearFolder(Path.Combine(profile.FullPath, folderStrategy.FolderName), folderStrategy.FolderStrategyType, _log);
         }
       }
       return returnValue;

@@ -28,7 +28,7 @@ namespace TorroVia.Core.Models.Cleaning
 
     protected override bool DoCleanUp()
     {
-      return _cleaningStrategies.All(s => s.CleanUp());
+      return _cleaningStrategies.Select(s => s.CleanUp()).ToList().All(cleaned => cleaned);
     }
 
     protected override bool IsAllCleaned()
