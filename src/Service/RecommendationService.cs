@@ -231,19 +231,19 @@ namespace TorroVia.Core.Service
             // Stored keys are matched to enum names ignoring case, so "BlockPopups" and
             // "blockpopups" both load. Keys that name no enum value are skipped.
             var savedBoolRecommendations = ReadBoolRecommendationsFromFile();
-            foreach (var savedBoolRecommendation in savedBoolRecommendations)
+            foreach (var savedBoolRecommendation in savedBoolRecommendations ?? new Dictionary<string, bool>())
                 foreach (SettingType settingType in Enum.GetValues(typeof(SettingType)))
                     if (settingType.ToString().Equals(savedBoolRecommendation.Key, StringComparison.OrdinalIgnoreCase))
                         _boolRecommendationCache.Add(settingType, savedBoolRecommendation.Value);
 
             var savedCleaningRecommendations = ReadCleaningRecommendationsFromFile();
-            foreach (var savedCleaningRecommendation in savedCleaningRecommendations)
+            foreach (var savedCleaningRecommendation in savedCleaningRecommendations ?? new Dictionary<string, bool>())
                 foreach (CleaningDataType cleaningDataType in Enum.GetValues(typeof(CleaningDataType)))
                     if (cleaningDataType.ToString().Equals(savedCleaningRecommendation.Key, StringComparison.OrdinalIgnoreCase))
                         _cleaningRecommendationCache.Add(cleaningDataType, savedCleaningRecommendation.Value);
 
             var savedIntRecommendations = ReadIntRecommendationsFromFile();
-            foreach (var savedIntRecommendation in savedIntRecommendations)
+            foreach (var savedIntRecommendation in savedIntRecommendations ?? new Dictionary<string, int>())
                 foreach (SettingType settingType in Enum.GetValues(typeof(SettingType)))
                     if (settingType.ToString().Equals(savedIntRecommendation.Key, StringComparison.OrdinalIgnoreCase))
                         _intRecommendationCache.Add(settingType, savedIntRecommendation.Value);

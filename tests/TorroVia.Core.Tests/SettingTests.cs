@@ -145,6 +145,9 @@ namespace TorroVia.Core.Tests
                 Assert.True(reloaded.GetBoolRecommendation(SettingType.BlockPopups));
                 Assert.Equal(2, NewService().GetIntRecommendation(SettingType.TrackingPrevention));
                 Assert.True(NewService().GetCleaningRecommendation(CleaningDataType.Cache, skipCache: true));
+
+                dir.File("rec.json", "{\"BoolRecommendations\":null,\"CleaningRecommendations\":null,\"IntRecommendations\":null}");
+                Assert.Equal(2, NewService().GetIntRecommendation(SettingType.TrackingPrevention));
             }
         }
 
