@@ -31,17 +31,17 @@ namespace TorroVia.Core.Helper
 
         public static bool WriteBoolSettingToAllProfileSettingFiles(this IBrowser browser, string settingName, bool value)
         {
-            return browser.GetAllProfileSettingFiles().All(x => x.WriteBoolSetting(settingName, value));
+            return browser.GetAllProfileSettingFiles().Select(x => x.WriteBoolSetting(settingName, value)).ToList().All(written => written);
         }
 
         public static bool WriteStringSettingToAllProfileSettingFiles(this IBrowser browser, string settingName, string value)
         {
-            return browser.GetAllProfileSettingFiles().All(x => x.WriteStringSetting(settingName, value));
+            return browser.GetAllProfileSettingFiles().Select(x => x.WriteStringSetting(settingName, value)).ToList().All(written => written);
         }
 
         public static bool WriteIntSettingToAllProfileSettingFiles(this IBrowser browser, string settingName, int value)
         {
-            return browser.GetAllProfileSettingFiles().All(x => x.WriteIntSetting(settingName, value));
+            return browser.GetAllProfileSettingFiles().Select(x => x.WriteIntSetting(settingName, value)).ToList().All(written => written);
         }
     }
 }

@@ -98,7 +98,7 @@ namespace TorroVia.Core.Models
             var switchResult = Switch((bool)GetRecommendation() ? 1 : 0);
             if (switchResult == Result.Successful)
             {
-                return Children.All(c => c.SwitchToRecommendation() == Result.Successful)
+                return Children.Select(c => c.SwitchToRecommendation()).ToList().All(result => result == Result.Successful)
                     ? Result.Successful
                     : Result.Failed;
             }

@@ -108,7 +108,7 @@ namespace TorroVia.Core.Models
             var switchResult = Switch((int)GetRecommendation());
             if (switchResult == Result.Successful)
             {
-                return Children.All(c => c.SwitchToRecommendation() == Result.Successful)
+                return Children.Select(c => c.SwitchToRecommendation()).ToList().All(result => result == Result.Successful)
                     ? Result.Successful
                     : Result.Failed;
             }

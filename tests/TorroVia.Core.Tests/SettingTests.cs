@@ -107,6 +107,14 @@ namespace TorroVia.Core.Tests
                 Assert.True(passwords.IsSetToRecommendation());
                 Assert.True(autoFill.IsSetToRecommendation());
                 Assert.False((bool)Read(dir, "B", "fill"));
+
+                dir.File("A/Preferences", "{\"pw\":true,\"fill\":true}");
+                var parent = new BoolSetting(browser, SettingType.SavePasswords, "pw");
+                new BoolSetting(browser, SettingType.DomCookies, "fill.deep", parent);
+                new BoolSetting(browser, SettingType.AutoFillLogins, "fill", parent);
+                parent.Refresh();
+                Assert.Equal(Result.Failed, parent.SwitchToRecommendation());
+                Assert.False((bool)Read(dir, "A", "fill"));
             }
         }
 
