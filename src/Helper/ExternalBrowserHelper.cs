@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using AlbeLix;
 using AlbeLix.Helper;
 using CytaLin.Commons.Interfaces;
 
@@ -9,13 +10,13 @@ namespace TorroVia.Core.Helper
   {
     public static bool IsOldMicrosoftEdgeInstalled(ICytaLin log, bool enableLogging)
     {
-      if (enableLogging && (object)log != null)
+      if (enableLogging && log != null)
       {
         log.Info("Checking MS Edge Legacy installation");
       }
-      if ((int)WindowsVersionHelper.Version < 11)
+      if (WindowsVersionHelper.Version < WindowsVersion.Windows10)
       {
-        if (enableLogging && (object)log != null)
+        if (enableLogging && log != null)
         {
           log.Info("No MS Edge Legacy installation found. #1");
         }
@@ -24,7 +25,7 @@ namespace TorroVia.Core.Helper
       string edgeFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), "SystemApps\\Microsoft.MicrosoftEdge_8wekyb3d8bbwe\\MicrosoftEdge.exe");
       if (!File.Exists(edgeFile))
       {
-        if (enableLogging && (object)log != null)
+        if (enableLogging && log != null)
         {
           log.Info("No MS Edge Legacy installation found. #2");
         }

@@ -31,7 +31,7 @@ namespace TorroVia.Core.Helper
             var valueList = new List<int>();
             foreach(int state in states)
             {
-                valueList.Add((int)state);
+                valueList.Add(state);
             }
             return valueList;
         }

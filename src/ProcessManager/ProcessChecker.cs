@@ -48,7 +48,7 @@ namespace TorroVia.Core.ProcessManager
 
                         // Only processes with a main window are asked to close; windowless
                         // processes of the same name are left for the kill step.
-                        if (p.MainWindowHandle != new IntPtr(0))
+                        if (p.MainWindowHandle != IntPtr.Zero)
                         {
                             p.CloseMainWindow();
                         }
