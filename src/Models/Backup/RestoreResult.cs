@@ -1,5 +1,5 @@
 namespace TorroVia.Core.Models.Backup {
-    public enum RestoreResult : int {
+    public enum RestoreResult {
         Successful = 0,
         Failed = 1,
         BadPassword = 2

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -111,8 +110,7 @@ namespace TorroVia.Core.Models.Cleaning
           {
             log.Debug("Enumerating " + fileName + " in " + searchPath + "...");
           }
-          IEnumerable<string> enumerateFiles = Directory.EnumerateFiles(searchPath, splittedPath.NameWithExtension, SearchOption.TopDirectoryOnly);
-          foreach (string matchedFile in enumerateFiles)
+          foreach (string matchedFile in Directory.EnumerateFiles(searchPath, splittedPath.NameWithExtension, SearchOption.TopDirectoryOnly))
           {
             if (log != null)
             {

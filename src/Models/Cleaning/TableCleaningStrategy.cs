@@ -35,8 +35,7 @@ namespace TorroVia.Core.Models.Cleaning
       }
       foreach (IProfile profile in _browser.GetProfiles())
       {
-        CleaningTable[] tables = _tables;
-        foreach (CleaningTable table in tables)
+        foreach (CleaningTable table in _tables)
         {
           if (!ClearTable(table, profile.FullPath))
           {
@@ -56,8 +55,7 @@ namespace TorroVia.Core.Models.Cleaning
       }
       foreach (IProfile profile in _browser.GetProfiles())
       {
-        CleaningTable[] tables = _tables;
-        foreach (CleaningTable table in tables)
+        foreach (CleaningTable table in _tables)
         {
           if (!IsTableEmpty(table, profile.FullPath))
           {
