@@ -32,10 +32,10 @@ namespace TorroVia.Core.Endpoint
         {
             var backupJsonFilePath =
                 Path.Combine(_backupStorageBasePath, $"{_backupFileNamePrefix}_{backup.TimeStamp.ToFileTimeUtc()}");
-            var _checkpointModel = new DirectoryInfo(_backupStorageBasePath);
-            if (!_checkpointModel.Exists)
+            var backupStorageDirectory = new DirectoryInfo(_backupStorageBasePath);
+            if (!backupStorageDirectory.Exists)
             {
-                _checkpointModel.Create();
+                backupStorageDirectory.Create();
             }
 
             WriteBackupArchiveZipFile(backup, backupArchiveData, password);

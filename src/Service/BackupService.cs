@@ -90,7 +90,7 @@ namespace TorroVia.Core.Service
             {
                 // The encrypted flag is true only when the password contains a non-whitespace
                 // character.
-                BackupMetaData backupData = BackupMetaDataFactory.Create(
+                BackupMetaData backupMetaData = BackupMetaDataFactory.Create(
                     DateTime.Now,
                     !string.IsNullOrWhiteSpace(password),
                     browsers,
@@ -113,7 +113,7 @@ namespace TorroVia.Core.Service
                             string id = Guid.NewGuid().ToString();
                             BackupEntry entry = new BackupEntry(data.BackupDataInfo, browser.GetBrowserType(), id);
                             source.Add(id, data.Content);
-                            backupData.BackupEntries.Add(entry);
+                            backupMetaData.BackupEntries.Add(entry);
                         }
                     }
                     catch (Exception exception)
@@ -125,7 +125,7 @@ namespace TorroVia.Core.Service
 
                 try
                 {
-                    _backupEndpoint.AddBackup(backupData, source, backupData.HasPassword ? password : null);
+                    _backupEndpoint.AddBackup(backupMetaData, source, backupMetaData.HasPassword ? password : null);
                 }
                 catch (Exception exception)
                 {
